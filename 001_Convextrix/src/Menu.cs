@@ -71,7 +71,7 @@ namespace Convextrix
         public ConvexMenu(Game game, PlayerIndex playerIndex)
             : base(game)
         {
-            input = new MEInput(game, MEInputType.Xbox360, playerIndex);
+            input = new MEInput(game, MEInputType.GamePad, playerIndex);
             keyInput = new MEInput(game, MEInputType.Keyboard, playerIndex);
 
             for (int i = 0; i < levels.Length; i++)
@@ -96,7 +96,7 @@ namespace Convextrix
         public ConvexMenu(Game game, PlayerIndex playerIndex, ConvexLevelData[] levels)
             : base(game)
         {
-            input = new MEInput(game, MEInputType.Xbox360, playerIndex);
+            input = new MEInput(game, MEInputType.GamePad, playerIndex);
             keyInput = new MEInput(game, MEInputType.Keyboard, playerIndex);
 
             this.levels = levels;          
@@ -283,8 +283,8 @@ namespace Convextrix
                 recordPopUp.LocalScale = new Vector2(1.25f);
                 recordPopUp.Disposed += new EventHandler(recordPopUp_Disposed);
                 createNewRecord = false;
-                METween colorTween = new METween(recordPopUp, METweenEaseType.SineInOut,
-                    METweenColorChannel.A, new Color(Color.Gold, 0), Color.Gold, 2.50f, 0, Game);
+                METween colorTween = new METweenColor(recordPopUp, METweenEaseType.EaseInOut,
+                    METweenColorChannel.RGBA, new Color(Color.Gold, 0), Color.Gold, 2.50f, 0, new bool[] { true, true }, Game);
                 Game.Components.Add(colorTween);
             }
         }

@@ -122,7 +122,7 @@ namespace Convextrix
                 {
                     currentColor = GarsaNor.METweenLibrary.LerpColor(
                         new Color(1f, 1f, 1f, 0f), Color.White, Math.Min(1, currentPhaseTime / currentPhaseGoal), 
-                        METweenEaseType.SineOut);
+                        METweenEaseType.EaseOut);
 
                     if (currentPhaseTime >= currentPhaseGoal)
                     {
@@ -198,10 +198,10 @@ namespace Convextrix
         public void Draw(GameTime gameTime, ref GameRoot gr, ref SpriteBatch sb)
         {
             sb.Draw(gr.PixelTexure, new Rectangle(100, 100, 824, 568),
-                new Color(0, 0, 0, (byte)(currentColor.A * 0.75f)));
+                new Color(0, 0, 0, (int)(currentColor.A * 0.75f)));
 
             MEDraw.DrawRect(sb, gr.PixelTexure, new Rectangle(100, 107, 824, 568),
-                new Color(255, 255, 255, currentColor.A), 0.1f, true, 14);
+                new Color(255, 255, 255, (int)currentColor.A), 0.1f, true, 14);
 
             sb.DrawString(GameRoot.convexFont, "R E S U L T S",
                 new Vector2(GameRoot.ScreenCenter.X, 150), currentColor, 0,

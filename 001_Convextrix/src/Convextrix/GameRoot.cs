@@ -141,7 +141,7 @@ namespace Convextrix
         ConvexGame convexGame;
         public ConvexMenu convexMenu;
 
-        public ConvexSaveLoad oldSaveLoad;
+        public MESaveLoad oldSaveLoad;
         public MESaveLoad saveLoad;
 
         public static Texture2D convexInstructions;
@@ -434,8 +434,7 @@ namespace Convextrix
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(BackgroundColor);
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
-            GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
             background.Draw(gameTime);
 
@@ -531,7 +530,7 @@ namespace Convextrix
 
 
         #region Box and Model Function
-        private void DrawModel(int index, Vector3 modelPosition)
+        public void DrawModel(int index, Vector3 modelPosition)
         {
             foreach (ModelMesh mesh in bgModels[index].Meshes)
             {

@@ -27,7 +27,7 @@ namespace Convextrix
             this.drawMatrix = drawMatrix;
             this.font = font;
             this.message = message;
-            timer = new METweenPos2D(this, METweenEaseType.Quad_EaseOut, METweenCoorType.Localization, new Vector2(position.X, position.Y), new Vector2(position.Z, position.W), timeOnScreen, 0, new bool[] { true, true }, game);
+            timer = new METweenPos2D(this, METweenEaseType.Quad_EaseOut, METweenCoorType.XY, new Vector2(position.X, position.Y), new Vector2(position.Z, position.W), timeOnScreen, 0, new bool[] { true, true }, game);
             Color = Color.White;
             timer.EndEvent += new METimer.METimerEvent(Destroy);
             Depth = 0.00001f;

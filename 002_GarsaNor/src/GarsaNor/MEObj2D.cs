@@ -20,6 +20,7 @@ namespace GarsaNor {
 		private Vector2     drawOrigin = Vector2.Zero;
 		public  float       Depth      = 0;
 		public  SpriteEffects mirror   = SpriteEffects.None;
+		public  event EventHandler Disposed;
 
 		//Return Methods
 		public string         Name               { get { return name;                } set { name = value;                          } }
@@ -98,6 +99,10 @@ namespace GarsaNor {
 				spriteBatch.Draw(animSet.CurrentTexture, WorldPosition, animSet.CurrentDrawRectangle, color, WorldRotation, drawOrigin, WorldScale, Mirror, Depth);
 			}
 			base.Draw(gameTime);
+		}
+		protected override void Dispose(bool disposing) {
+			base.Dispose(disposing);
+			if (Disposed != null) { Disposed(this, EventArgs.Empty); }
 		}
 	}
 

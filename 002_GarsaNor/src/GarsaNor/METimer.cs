@@ -11,6 +11,7 @@ namespace GarsaNor {
 		private METimerEvent endEvent;
 		private METimerEvent loopEvent;
 		private bool         isRunning;
+		public event EventHandler Disposed;
 		public  int          loopCount;
 		public  float        currentTime;
 		//Return Methods
@@ -56,6 +57,10 @@ namespace GarsaNor {
 		public override void Update(GameTime gameTime) {
 			updateTimer(gameTime);
 			base.Update(gameTime);
+		}
+		protected override void Dispose(bool disposing) {
+			base.Dispose(disposing);
+			if (Disposed != null) { Disposed(this, EventArgs.Empty); }
 		}
 	}
 }

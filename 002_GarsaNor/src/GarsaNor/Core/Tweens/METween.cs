@@ -95,6 +95,9 @@ namespace GarsaNor
 
                 case METweenEaseType.AbsParabolic:
                     return (float)(-2 * Math.Abs(percent - 0.5) + 1);
+
+                case METweenEaseType.Quad_EaseOut:
+                    return 1 - (1 - percent) * (1 - percent);
             }
 
             return percent;
@@ -108,5 +111,6 @@ namespace GarsaNor
         EaseInOut,
         Parabolic,
         AbsParabolic,
+        Quad_EaseOut,
     }
 }

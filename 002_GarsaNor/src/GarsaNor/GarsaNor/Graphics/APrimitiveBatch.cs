@@ -35,8 +35,8 @@ namespace GarsaNor
             }
 
             device = graphicsDevice;
-            vertexDeclaration = new VertexDeclaration(graphicsDevice, VertexPositionColor.VertexElements);
-            basicEffect = new BasicEffect(graphicsDevice, null);
+            vertexDeclaration = new VertexDeclaration(VertexPositionColor.VertexDeclaration.GetVertexElements());
+            basicEffect = new BasicEffect(graphicsDevice);
             basicEffect.VertexColorEnabled = true;
             basicEffect.Projection = Matrix.CreateOrthographicOffCenter(0, graphicsDevice.Viewport.Width, graphicsDevice.Viewport.Height, 0, 0, 1);
         }
@@ -73,7 +73,7 @@ namespace GarsaNor
 
             //These primitive types are not supported by PrimitiveBatch.
 
-            if ((primitiveType == PrimitiveType.LineStrip) || (primitiveType == PrimitiveType.TriangleFan) ||
+            if ((primitiveType == PrimitiveType.LineStrip) ||
                 (primitiveType == PrimitiveType.TriangleStrip))
             {
                 throw new NotSupportedException
@@ -82,9 +82,7 @@ namespace GarsaNor
 
             this.primitiveType = primitiveType;
             this.numVertsPerPrimitive = NumVertsPerPrimitive(primitiveType);
-            device.VertexDeclaration = vertexDeclaration;
-            basicEffect.Begin();
-            basicEffect.CurrentTechnique.Passes[0].Begin();
+            basicEffect.CurrentTechnique.Passes[0].Apply();
 
             hasBegun = true;
         }
@@ -127,8 +125,6 @@ namespace GarsaNor
                 throw new InvalidOperationException("Begin must be called before End can be called.");
             }
             Flush();
-            basicEffect.CurrentTechnique.Passes[0].End();
-            basicEffect.End();
             hasBegun = false;
         }
 

@@ -69,6 +69,8 @@ namespace Convextrix
         float scale;
 
         private bool gameStart = false;
+
+        public event EventHandler Disposed;
         #endregion
 
         #region Constructors
@@ -177,6 +179,13 @@ namespace Convextrix
         public override void Initialize()
         {
             base.Initialize();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (Disposed != null)
+                Disposed(this, EventArgs.Empty);
         }
         #endregion
 
