@@ -23,7 +23,7 @@ namespace Convextrix
             positions = new Vector3[models.Length];
             for (int i = 0; i < models.Length; i++)
             {
-                Vector2 ring = MEMath.CosSinVec(360f / models.Length * i, false, 45f);
+                Vector2 ring = MEMath.CosSinVec(360f / models.Length * i, false, 35f);
                 positions[i] = new Vector3(ring.X, 0, ring.Y);
             }
 
