@@ -59,8 +59,6 @@ namespace GarsaNor
 
         public override void Update(GameTime gameTime)
         {
-            updateTimer(gameTime);
-
             base.Update(gameTime);
         }
 
