@@ -79,7 +79,7 @@ namespace GarsaNor
 
             if (current != Request.None)
             {
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
                     "SavedGames", container, player.ToString());
                 string path = Path.Combine(folder, file);
 
