@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Convextrix;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Convextrix.Tests
+{
+    /// <summary>
+    /// Runs the real GameRoot in its window, a frame at a time of fixed length, and presses keys
+    /// through MonoGame's own keyboard state, as SDL's key events would.
+    /// </summary>
+    public class GameHarness : GameRoot
+    {
+        //The list of held keys that SDL's key events fill, set up with the game's window
+        static List<Keys> keys
+        {
+            get
+            {
+                return (List<Keys>)typeof(Keyboard).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                    .First(f => f.FieldType == typeof(List<Keys>)).GetValue(null);
+            }
+        }
+
+        public static readonly string SaveFile;
+        TimeSpan total = TimeSpan.Zero;
+
+        static GameHarness()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "convextrix-tests-" + Environment.ProcessId);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            SaveFile = Path.Combine(home, "SavedGames", "ConvexData", "One", "Convex.sav");
+        }
+
+        public GameHarness(bool keepSave = false)
+        {
+            PLAYER_ASSIGNED = false;
+            canSaveLoad = true;
+            Guide.SimulateTrialMode = true;
+            keys.Clear();
+            if (!keepSave && File.Exists(SaveFile))
+                File.Delete(SaveFile);
+            RunOneFrame();
+        }
+
+        public bool ExitAsked
+        {
+            get { return (bool)typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this); }
+        }
+
+        public void Step(float seconds = 1 / 60f)
+        {
+            TimeSpan elapsed = TimeSpan.FromSeconds(seconds);
+            total += elapsed;
+            GameTime gameTime = new GameTime(total, elapsed);
+            Update(gameTime);
+            Draw(gameTime);
+        }
+
+        public void Steps(int count, float seconds = 1 / 60f)
+        {
+            for (int i = 0; i < count; i++)
+                Step(seconds);
+        }
+
+        /// <summary>Each key is held for one frame, then let go for one.</summary>
+        public void Press(params Keys[] pressed)
+        {
+            foreach (Keys key in pressed)
+            {
+                keys.Add(key);
+                Step();
+                keys.Remove(key);
+                Step();
+            }
+        }
+
+        public T Find<T>()
+        {
+            return Components.OfType<T>().FirstOrDefault();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            keys.Clear();
+            base.Dispose(disposing);
+        }
+    }
+}
