@@ -82,9 +82,35 @@ namespace Convextrix.Tests
             }
         }
 
+        public void Hold(Keys key, int frames)
+        {
+            keys.Add(key);
+            Steps(frames);
+            keys.Remove(key);
+            Step();
+        }
+
         public T Find<T>()
         {
             return Components.OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>Claims the game, turns the carousel to the zone and starts it.</summary>
+        public ConvexGame StartZone(int level)
+        {
+            if (level > 0)
+                Guide.SimulateTrialMode = false;
+            Press(Keys.Enter);
+            for (int i = 0; i < level; i++)
+                Press(Keys.Right);
+            Press(Keys.A);
+            return Find<ConvexGame>();
+        }
+
+        /// <summary>Reads a field that the game keeps to itself.</summary>
+        public static T Private<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(obj);
         }
 
         protected override void Dispose(bool disposing)
