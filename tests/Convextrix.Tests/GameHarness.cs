@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Convextrix;
 using Xunit;
@@ -88,6 +89,19 @@ namespace Convextrix.Tests
             Steps(frames);
             keys.Remove(key);
             Step();
+        }
+
+        /// <summary>Draws into a small target on the game's device and reads it back.</summary>
+        public Color[] Render(Action<SpriteBatch> draw)
+        {
+            RenderTarget2D target = new RenderTarget2D(GraphicsDevice, 32, 32);
+            GraphicsDevice.SetRenderTarget(target);
+            GraphicsDevice.Clear(Color.Black);
+            draw((SpriteBatch)Services.GetService(typeof(SpriteBatch)));
+            GraphicsDevice.SetRenderTarget(null);
+            Color[] pixels = new Color[32 * 32];
+            target.GetData(pixels);
+            return pixels;
         }
 
         public T Find<T>()

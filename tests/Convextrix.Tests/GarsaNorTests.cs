@@ -15,19 +15,6 @@ namespace Convextrix.Tests
             return new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds));
         }
 
-        /// <summary>Draws into a small target on the game's device and reads it back.</summary>
-        static Color[] Render(GameHarness game, Action<SpriteBatch> draw)
-        {
-            RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 32, 32);
-            game.GraphicsDevice.SetRenderTarget(target);
-            game.GraphicsDevice.Clear(Color.Black);
-            draw((SpriteBatch)game.Services.GetService(typeof(SpriteBatch)));
-            game.GraphicsDevice.SetRenderTarget(null);
-            Color[] pixels = new Color[32 * 32];
-            target.GetData(pixels);
-            return pixels;
-        }
-
         [Fact]
         public void ObjectTakesItsParentsWorldAndDrawsItsFrame()
         {
@@ -48,7 +35,7 @@ namespace Convextrix.Tests
                 dot.AnimationSet.AddFrame("dot", new MEAnimFrame2D(game.PixelTexure, new Rectangle(0, 0, 1, 1)));
                 dot.CurrentAnimation = "dot";
                 dot.Update(Seconds(0));
-                Color[] pixels = Render(game, sb => { sb.Begin(); dot.Draw(Seconds(0)); sb.End(); });
+                Color[] pixels = game.Render(sb => { sb.Begin(); dot.Draw(Seconds(0)); sb.End(); });
                 Assert.Equal(Color.Red, pixels[13 * 32 + 11]);
                 Assert.Equal(Color.Black, pixels[13 * 32 + 15]);
             }
@@ -241,7 +228,7 @@ namespace Convextrix.Tests
                 camera.Rotation = 0;
                 camera.ScreenPoint = new Vector2(16, 16);
                 camera.FocalPoint = new Vector2(100, 100);
-                Color[] pixels = Render(game, sb =>
+                Color[] pixels = game.Render(sb =>
                 {
                     camera.BeginCamera(ref sb);
                     sb.Draw(game.PixelTexure, new Rectangle(100, 100, 2, 2), Color.Lime);

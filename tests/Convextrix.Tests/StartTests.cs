@@ -34,22 +34,17 @@ namespace Convextrix.Tests
         {
             using (GameHarness game = new GameHarness())
             {
-                GraphicsDevice device = game.GraphicsDevice;
-                RenderTarget2D target = new RenderTarget2D(device, 64, 64);
-                device.SetRenderTarget(target);
-                device.Clear(Color.Black);
-                MEDraw draw = new MEDraw(device);
-                draw.DrawRectangle(new Rectangle(8, 8, 16, 16), Color.Red);
-                draw.DrawCircle(new Vector2(48, 48), 8, 36, Color.Lime);
-                device.SetRenderTarget(null);
-
-                Color[] pixels = new Color[64 * 64];
-                target.GetData(pixels);
-                Assert.Equal(Color.Red, pixels[16 * 64 + 16]);
-                Assert.Equal(Color.Black, pixels[4 * 64 + 4]);
-                Assert.Equal(Color.Black, pixels[16 * 64 + 28]);
-                Assert.Equal(Color.Lime, pixels[48 * 64 + 48]);
-                Assert.Equal(Color.Black, pixels[48 * 64 + 30]);
+                Color[] pixels = game.Render(sb =>
+                {
+                    MEDraw draw = new MEDraw(game.GraphicsDevice);
+                    draw.DrawRectangle(new Rectangle(4, 4, 8, 8), Color.Red);
+                    draw.DrawCircle(new Vector2(24, 24), 4, 36, Color.Lime);
+                });
+                Assert.Equal(Color.Red, pixels[8 * 32 + 8]);
+                Assert.Equal(Color.Black, pixels[2 * 32 + 2]);
+                Assert.Equal(Color.Black, pixels[8 * 32 + 14]);
+                Assert.Equal(Color.Lime, pixels[24 * 32 + 24]);
+                Assert.Equal(Color.Black, pixels[24 * 32 + 15]);
             }
         }
     }
