@@ -284,7 +284,7 @@ namespace Convextrix
                 recordPopUp.Disposed += new EventHandler(recordPopUp_Disposed);
                 createNewRecord = false;
                 METween colorTween = new METweenColor(recordPopUp, METweenEaseType.EaseInOut,
-                    METweenColorChannel.RGBA, new Color(Color.Gold, 0), Color.Gold, 2.50f, 0, new bool[] { true, true }, Game);
+                    METweenColorChannel.A, new Color(Color.Gold, 0), Color.Gold, 2.50f, 0, new bool[] { true, true }, Game);
                 Game.Components.Add(colorTween);
             }
         }

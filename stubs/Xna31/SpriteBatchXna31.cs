@@ -6,7 +6,6 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public enum SpriteBlendMode
     {
-        None,
         AlphaBlend,
         Additive
     }
@@ -24,8 +23,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             switch (blendMode)
             {
-                case SpriteBlendMode.None:
-                    return BlendState.Opaque;
                 case SpriteBlendMode.Additive:
                     return BlendState.Additive;
                 default:

@@ -111,16 +111,15 @@ namespace Convextrix.Tests
                     game.Components.Add(tween);
                 game.Components.Add(idle);
 
-                //Each sets its value before it takes its time: the third update shows the half
-                for (int i = 0; i < 3; i++)
-                    foreach (METween tween in tweens)
-                        tween.Update(Seconds(0.25f));
-                Assert.Equal(100 * (1 - Math.Cos(Math.PI / 4)), obj.LocalX, 3);
+                //An update sets the value and takes its time twice: the first shows a quarter
+                foreach (METween tween in tweens)
+                    tween.Update(Seconds(0.25f));
+                Assert.Equal(100 * (1 - Math.Cos(Math.PI / 8)), obj.LocalX, 3);
                 Assert.Equal(7, obj.LocalY);
-                Assert.Equal(1 + 2 * Math.Sin(Math.PI / 4), obj.LocalScaleX, 3);
-                Assert.Equal(1 + 4 * Math.Sin(Math.PI / 4), obj.LocalScaleY, 3);
-                Assert.Equal(1, obj.LocalRotation, 3);
-                Assert.Equal(127, obj.ColorRed);
+                Assert.Equal(1 + 2 * Math.Sin(Math.PI / 8), obj.LocalScaleX, 3);
+                Assert.Equal(1 + 4 * Math.Sin(Math.PI / 8), obj.LocalScaleY, 3);
+                Assert.Equal(0.5, obj.LocalRotation, 3);
+                Assert.Equal(37, obj.ColorRed);
                 Assert.Equal(255, obj.ColorGreen);
 
                 foreach (METween tween in tweens)
@@ -142,7 +141,6 @@ namespace Convextrix.Tests
             MEObj2D obj = new MEObj2D(null);
             METweenTraj2D arc = new METweenTraj2D(obj, METweenEaseType.Regular, new Vector2(0, 100), new Vector2(100, 100),
                 1f, 0, 40, new bool[] { true, false }, true, true, null);
-            arc.Update(Seconds(0.5f));
             arc.Update(Seconds(0.5f));
             Assert.Equal(new Vector2(50, 40), obj.LocalPosition);
         }

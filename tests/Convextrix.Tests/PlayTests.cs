@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -25,7 +27,7 @@ namespace Convextrix.Tests
             {
                 ConvexGame zone = game.StartZone(0);
                 List<string> shown = new List<string>();
-                for (int i = 0; i < 62; i++)
+                for (int i = 0; i < 32; i++)
                 {
                     foreach (PopUpMessage p in game.Components.OfType<PopUpMessage>())
                         if (!shown.Contains(p.Message))
@@ -45,7 +47,7 @@ namespace Convextrix.Tests
             using (GameHarness game = new GameHarness())
             {
                 ConvexGame zone = game.StartZone(0);
-                game.Steps(61, 0.1f);
+                game.Steps(31, 0.1f);
                 Dropper piece = PieceOf(zone);
 
                 //Walls
@@ -137,26 +139,53 @@ namespace Convextrix.Tests
             }
         }
 
+        static Color[] LeftSideOfTheResultsFrame(GameHarness game)
+        {
+            Color[] side = new Color[14 * 450];
+            game.GraphicsDevice.GetBackBufferData(new Rectangle(100, 150, 14, 450), side, 0, side.Length);
+            return side;
+        }
+
         [Fact]
-        public void LosingShowsTheResultsThenTheMenu()
+        public void LosingShowsTheResultsThenTheNewRecordInTheMenu()
         {
             using (GameHarness game = new GameHarness())
             {
                 ConvexGame zone = game.StartZone(0);
+                zone.PlaceBlocks(new[] { 2, 2, 2 }, 11, 1, 1);
+                game.Steps(20);
+                //The stack reaches the top row, where the last three find no room
                 for (int row = 0; row < zone.Rows; row++)
                     zone.PlaceBlocks(row % 2 == 0 ? new[] { 2, 3, 4 } : new[] { 5, 6, 2 }, row, 1, 1);
-                game.Steps(61, 0.1f);
-                game.Steps(30);
-
                 ResultScreen results = GameHarness.Private<ResultScreen>(zone, "resultScreen");
                 Assert.NotNull(results);
+
+                //The results fade in: not yet white on their first frame
+                game.Step(0.1f);
+                Assert.Contains(LeftSideOfTheResultsFrame(game), c => c != Color.White);
                 game.Steps(30, 0.1f);
+                Assert.All(LeftSideOfTheResultsFrame(game), c => Assert.Equal(Color.White, c));
                 Assert.Equal(2, results.CurrentPhase);
-                Assert.Equal("F", results.Grade);
+                Assert.Equal("E", results.Grade);
 
                 game.Press(Keys.A);
                 Assert.DoesNotContain(zone, game.Components);
                 Assert.Contains(game.convexMenu, game.Components);
+                Assert.Equal(61, game.convexMenu.levels[0].score);
+                Assert.Equal("E", game.convexMenu.levels[0].grade);
+                using (FileStream file = File.OpenRead(GameHarness.SaveFile))
+                {
+                    ConvexGameData saved = (ConvexGameData)new XmlSerializer(typeof(ConvexGameData)).Deserialize(file);
+                    Assert.Equal(61, saved.Levels[0].score);
+                    Assert.Equal("E", saved.Levels[0].grade);
+                }
+
+                //The N E W   R E C O R D fades in, white
+                PopUpMessage record = GameHarness.Private<PopUpMessage>(game.convexMenu, "recordPopUp");
+                Assert.Equal("N E W   R E C O R D", record.Message);
+                game.Steps(30);
+                Assert.Equal(Color.White, new Color(record.Color, 255));
+                Assert.InRange(record.Alpha, 1, 254);
             }
         }
 
@@ -195,7 +224,7 @@ namespace Convextrix.Tests
             using (GameHarness game = new GameHarness())
             {
                 ConvexGame zone = game.StartZone(0);
-                game.Steps(61, 0.1f);
+                game.Steps(31, 0.1f);
                 game.Press(Keys.Enter);
                 Assert.True(GameHarness.Private<bool>(zone, "paused"));
                 game.Steps(30, 0.1f);

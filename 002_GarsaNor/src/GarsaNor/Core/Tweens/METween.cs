@@ -59,6 +59,8 @@ namespace GarsaNor
 
         public override void Update(GameTime gameTime)
         {
+            updateTimer(gameTime);
+
             base.Update(gameTime);
         }
 

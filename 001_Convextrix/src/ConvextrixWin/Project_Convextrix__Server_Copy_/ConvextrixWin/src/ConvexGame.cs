@@ -527,7 +527,7 @@ namespace Convextrix
             breakEffect.draw(gameTime, spriteBatch, g, ref drawMatrix);
             spriteBatch.End();
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             for (int i = 0; i < dropper.NextSet.Length; i++)
             {
                 spriteBatch.Draw(g.GetPieceTexture(dropper.NextSet[i]), new Vector2(75 + 50 * i, 150), null, GameRoot.BlockColor[dropper.NextSet[i] - 1], 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
@@ -549,7 +549,7 @@ namespace Convextrix
             if (paused)
             {
                 spriteBatch.End();
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 //Cover screen in faded color.
                 spriteBatch.Draw(g.PixelTexure, new Rectangle(100, 100, 824, 568), null, new Color(0, 0, 0, 0.75f), 0f, Vector2.Zero, SpriteEffects.None, 0.1f);
 
