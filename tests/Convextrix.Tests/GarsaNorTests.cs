@@ -221,6 +221,8 @@ namespace Convextrix.Tests
                 Assert.Equal(10, camera.RotatedFocalPoint.Y, 3);
                 camera.Scale = new Vector2(2);
                 Assert.Equal(2, (Vector2.Transform(Vector2.UnitX, camera.DrawMatrix) - Vector2.Transform(Vector2.Zero, camera.DrawMatrix)).Length(), 3);
+                camera.DrawMatrix = Matrix.CreateRotationZ(MathHelper.PiOver2);
+                Assert.Equal(MathHelper.PiOver2, camera.Rotation, 3);
 
                 camera.Scale = Vector2.One;
                 camera.Rotation = 0;

@@ -38,12 +38,14 @@ namespace Convextrix.Tests
                 {
                     MEDraw draw = new MEDraw(game.GraphicsDevice);
                     draw.DrawRectangle(new Rectangle(4, 4, 8, 8), Color.Red);
-                    draw.DrawCircle(new Vector2(24, 24), 4, 36, Color.Lime);
+                    draw.DrawCircle(new Vector2(24, 24), 4, 100, Color.Lime);
                 });
                 Assert.Equal(Color.Red, pixels[8 * 32 + 8]);
                 Assert.Equal(Color.Black, pixels[2 * 32 + 2]);
                 Assert.Equal(Color.Black, pixels[8 * 32 + 14]);
                 Assert.Equal(Color.Lime, pixels[24 * 32 + 24]);
+                //At 330 degrees, past the 300 that whole-degree steps of 360 / 100 reach
+                Assert.Equal(Color.Lime, pixels[22 * 32 + 26]);
                 Assert.Equal(Color.Black, pixels[24 * 32 + 15]);
             }
         }

@@ -200,8 +200,8 @@ namespace GarsaNor
                 Begin(PrimitiveType.TriangleList);
                 for (int i = 0; i < detail; i++)
                 {
-                    AddVertex(MEMath.CosSinVec(360 / detail * i, false, radius) + center, color);
-                    AddVertex(MEMath.CosSinVec(360 / detail * (i + 1), false, radius) + center, color);
+                    AddVertex(MEMath.CosSinVec(360f / detail * i, false, radius) + center, color);
+                    AddVertex(MEMath.CosSinVec(360f / detail * (i + 1), false, radius) + center, color);
                     AddVertex(center, color);
                 }
                 End();

@@ -22,7 +22,7 @@ namespace GarsaNor
                 drawMatrix.Decompose(out MatrixScale, out MatrixRot, out Translation);
 
                 scale = new Vector2(MatrixScale.X, MatrixScale.Y);
-                rotation = MatrixRot.Z;
+                rotation = 2 * (float)System.Math.Atan2(MatrixRot.Z, MatrixRot.W);
                 translation = new Vector2(Translation.X, Translation.Y);
             } 
         }
