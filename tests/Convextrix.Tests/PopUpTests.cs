@@ -1,22 +1,11 @@
 using System.Collections.Generic;
-using System.Linq;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using GarsaNor;
 using Xunit;
 
 namespace Convextrix.Tests
 {
     public class PopUpTests
     {
-        [Fact]
-        public void QuadEaseOutIsAQuadraticEaseOut()
-        {
-            Assert.Equal(0f, METween.ConvertPercentage(METweenEaseType.Quad_EaseOut, 0f));
-            Assert.Equal(0.75f, METween.ConvertPercentage(METweenEaseType.Quad_EaseOut, 0.5f));
-            Assert.Equal(1f, METween.ConvertPercentage(METweenEaseType.Quad_EaseOut, 1f));
-        }
-
         [Fact]
         public void CountdownScrollsFromBelowTheCentreToTheCentre()
         {

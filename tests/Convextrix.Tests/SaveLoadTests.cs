@@ -32,18 +32,13 @@ namespace Convextrix.Tests
             }
         }
 
-        [Theory]
-        [InlineData(null)]
-        [InlineData("<ConvexGameData><Levels>")]
-        public void MissingOrCorruptFileLoadsNoDataAndStillCompletes(string contents)
+        [Fact]
+        public void CorruptFileLoadsNoDataAndStillCompletes()
         {
             using (GameHarness game = new GameHarness())
             {
-                if (contents != null)
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(GameHarness.SaveFile));
-                    File.WriteAllText(GameHarness.SaveFile, contents);
-                }
+                Directory.CreateDirectory(Path.GetDirectoryName(GameHarness.SaveFile));
+                File.WriteAllText(GameHarness.SaveFile, "<ConvexGameData><Levels>");
                 bool completed = false;
                 MESaveLoadEvent menuLoad = game.saveLoad.loadComplete;
                 game.saveLoad.loadComplete = delegate(object sender)

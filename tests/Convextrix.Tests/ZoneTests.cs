@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Convextrix.Tests
@@ -29,6 +30,20 @@ namespace Convextrix.Tests
                 Assert.True(zone.GetSlot(1, 9) > 1);
                 Assert.True(zone.GetSlot(2, 10) > 1);
                 Assert.Equal(1, zone.GetSlot(0, 7));
+            }
+        }
+
+        [Fact]
+        public void EachZonePlaysItsSongAndTheMenuItsOwn()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.StartZone(2);
+                Assert.Equal("Song2", MediaPlayer.Queue.ActiveSong.Name);
+
+                game.Press(Keys.Enter, Keys.Down, Keys.Down, Keys.A, Keys.Left, Keys.A);
+                Assert.Contains(game.convexMenu, game.Components);
+                Assert.Equal("MainMenu", MediaPlayer.Queue.ActiveSong.Name);
             }
         }
 
