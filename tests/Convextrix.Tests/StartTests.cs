@@ -22,6 +22,11 @@ namespace Convextrix.Tests
                 Assert.NotNull(GameRoot.SFX_MOVE);
                 Assert.Equal(10, game.levelThumbTexture.Count(t => t != null));
                 Assert.Equal(50, game.GetPieceTexture(6).Width);
+                Assert.IsType<BasicEffect>(game.GetEffect(3));
+                //A frame's top edge: both corners and the line between them
+                Color[] pixels = game.Render(sb => { sb.Begin(); game.drawFrame(Vector2.Zero, 32, 10); sb.End(); });
+                Assert.Equal(Color.White, pixels[2 * 32 + 16]);
+                Assert.Equal(Color.White, pixels[2 * 32 + 30]);
                 Assert.False(GameRoot.PLAYER_ASSIGNED);
 
                 game.Press(Keys.Enter);

@@ -323,6 +323,8 @@ namespace Convextrix
             //Load temp textures here
             progessBar = Content.Load<Texture2D>("ProgressBar");
             progressFill = Content.Load<Texture2D>("ProgressFill");
+            interfaceCorner = Content.Load<Texture2D>("InterfaceCorner");
+            interfaceLine = Content.Load<Texture2D>("InterfaceLine");
 
             ConvextrixTitle = new METexture2D(Content.Load<Texture2D>("Title"));
             ConvextrixResults = new METexture2D(Content.Load<Texture2D>("Results"));
@@ -367,6 +369,7 @@ namespace Convextrix
             };
 
             background = new ConvexBG(this, bgModels);
+            effectArray = new Effect[] { new BasicEffect(GraphicsDevice) };
             #endregion
 
             #region Audio
@@ -471,7 +474,7 @@ namespace Convextrix
                              Color.White,
                              0,
                              Vector2.Zero,
-                             new Vector2(((width - (interfaceCorner.Width * (2 * 8 + 5))) / interfaceLine.Width), 1),
+                             new Vector2(((width - (interfaceCorner.Width * 2)) / interfaceLine.Width), 1),
                              SpriteEffects.None,
                              0.05f);
 
