@@ -329,13 +329,13 @@ namespace Convextrix
                 {
                     if(currentCol + 2 < board.Columns)
                     {
-                        GameRoot.SFX_MOVE.Play(1f, 0f, -1f);
+                        GameRoot.SFX_MOVE.Play(1f, 0f, 1f);
                         currentCol++;
                     }
                 }
                 else if (board.IsEmpty(currentCol + 2, Math.Max(0, currentRow)))
                 {
-                    GameRoot.SFX_MOVE.Play(1f, 0f, -1f);
+                    GameRoot.SFX_MOVE.Play(1f, 0f, 1f);
                     currentCol++;
                 }
                 else
@@ -347,7 +347,7 @@ namespace Convextrix
                     && (currentRow < 0 || board.IsEmpty(currentCol + 1, currentRow))
                     && (currentRow + 1 < 0 || board.IsEmpty(currentCol + 1, currentRow + 1)))
                 {
-                    GameRoot.SFX_MOVE.Play(1f, 0f, -1f);
+                    GameRoot.SFX_MOVE.Play(1f, 0f, 1f);
                     currentCol++;
                 }
                 else

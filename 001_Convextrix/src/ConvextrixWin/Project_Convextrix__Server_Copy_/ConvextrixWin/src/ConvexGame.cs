@@ -576,7 +576,7 @@ namespace Convextrix
                         measured = GameRoot.convexFont.MeasureString("R E T U R N");
                         break;
                     case 1:
-                        measured = GameRoot.convexFont.MeasureString("INSTRUCT I O N S");
+                        measured = GameRoot.convexFont.MeasureString("I N S T R U C T I O N S");
                         break;
                     case 2:
                         measured = GameRoot.convexFont.MeasureString("M A I N   M E N U");
