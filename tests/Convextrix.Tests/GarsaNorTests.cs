@@ -220,6 +220,9 @@ namespace Convextrix.Tests
                 Assert.Equal(50, shown.Y, 3);
                 Assert.Equal(10, camera.RotatedFocalPoint.Y, 3);
                 camera.Scale = new Vector2(2);
+                shown = Vector2.Transform(new Vector2(10, 0), camera.DrawMatrix);
+                Assert.Equal(100, shown.X, 3);
+                Assert.Equal(50, shown.Y, 3);
                 Assert.Equal(2, (Vector2.Transform(Vector2.UnitX, camera.DrawMatrix) - Vector2.Transform(Vector2.Zero, camera.DrawMatrix)).Length(), 3);
                 camera.DrawMatrix = Matrix.CreateRotationZ(MathHelper.PiOver2);
                 Assert.Equal(MathHelper.PiOver2, camera.Rotation, 3);

@@ -82,6 +82,9 @@ namespace GarsaNor {
 				case SpriteEffects.FlipVertically:
 					drawOrigin = new Vector2(origin.X, AnimationSet.CurrentDrawRectangle.Height-origin.Y);
 					break;
+				case SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically:
+					drawOrigin = new Vector2(AnimationSet.CurrentDrawRectangle.Width-origin.X, AnimationSet.CurrentDrawRectangle.Height-origin.Y);
+					break;
 				default:
 					drawOrigin = origin;
 					break;

@@ -87,7 +87,7 @@ namespace GarsaNor
         public Color RandColor(float minR, float maxR, float minG, float maxG, float minB, float maxB, float minA, float maxA)
         {
             Color temp = RandColor(minR, maxR, minG, maxG, minB, maxB);
-            temp.A = (byte)RandFloat(minA, maxA);
+            temp.A = (byte)(RandFloat(minA, maxA) * 255);
             return temp;
         }
 

@@ -24,6 +24,7 @@ namespace GarsaNor
                 scale = new Vector2(MatrixScale.X, MatrixScale.Y);
                 rotation = 2 * (float)System.Math.Atan2(MatrixRot.Z, MatrixRot.W);
                 translation = new Vector2(Translation.X, Translation.Y);
+                screenPoint = Vector2.Transform(focalPoint, drawMatrix);
             } 
         }
 
@@ -44,6 +45,7 @@ namespace GarsaNor
                    translation = value;
 
                    drawMatrix.Translation = new Vector3(translation, 0);
+                   screenPoint = Vector2.Transform(focalPoint, drawMatrix);
                }
             }
         }
@@ -227,9 +229,9 @@ namespace GarsaNor
                 rotatedFocalPoint = focalPoint;
             }
 
-            translation = screenPoint - rotatedFocalPoint;
+            translation = screenPoint - rotatedFocalPoint * scale;
 
-            drawMatrix = Matrix.CreateRotationZ(rotation) * Matrix.CreateTranslation(new Vector3(translation, 0)) * Matrix.CreateScale(scale.X, scale.Y, 1f);
+            drawMatrix = Matrix.CreateRotationZ(rotation) * Matrix.CreateScale(scale.X, scale.Y, 1f) * Matrix.CreateTranslation(new Vector3(translation, 0));
         }
 
         public void UpdateMatrix(Vector2 translation, float rotation, Vector2 scale, Vector2 screenPoint, Vector2 focalPoint)
