@@ -83,7 +83,7 @@ namespace GarsaNor
         // multiplied to the frame counter, by default is 1
         public float playSpeed = 1.0f;
         // should the animation loop
-        bool loop = false;
+        public bool loop = false;
         private string curAnim = string.Empty;
         public string CurrentAnimation
         {
