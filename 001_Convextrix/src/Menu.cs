@@ -352,20 +352,20 @@ namespace Convextrix
             {
                 Vector2 position = new Vector2(768, GameRoot.ScreenCenter.Y - 50);
 
-                Vector2 c11 = MEMath.CosSinVec(currentAngle + 36 * i, false);
+                Vector2 orbit = MEMath.CosSinVec(currentAngle + 36 * i, false);
 
-                c11 = new Vector2(50, 720) * c11;
+                orbit = new Vector2(50, 720) * orbit;
 
-                Vector2 p11 = new Vector2(c11.Y, c11.X) + position;
+                Vector2 thumbPosition = new Vector2(orbit.Y, orbit.X) + position;
 
-                float percent = METween.TweenPercentage(p11.Y, position.Y - 75, position.Y + 50);
+                float percent = METween.TweenPercentage(thumbPosition.Y, position.Y - 75, position.Y + 50);
 
-                Color pllColor = Color.Lerp(Color.TransparentBlack, Color.White, percent);
+                Color thumbColor = Color.Lerp(Color.TransparentBlack, Color.White, percent);
 
-                sb.Draw(gr.MenuTexture, p11, null, pllColor, 0, 
+                sb.Draw(gr.MenuTexture, thumbPosition, null, thumbColor, 0, 
                     new Vector2(gr.MenuTexture.Width, gr.MenuTexture.Height) * 0.5f, percent, SpriteEffects.None, 
                     Math.Min(1, 1 - percent + 0.2f));
-                sb.Draw(gr.levelThumbTexture[i], p11, null, pllColor, 0, 
+                sb.Draw(gr.levelThumbTexture[i], thumbPosition, null, thumbColor, 0, 
                     new Vector2(gr.MenuTexture.Width, gr.MenuTexture.Height) * 0.5f, percent, SpriteEffects.None, 
                     1 - percent + 0.1f);
             }
