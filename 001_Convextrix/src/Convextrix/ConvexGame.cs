@@ -119,7 +119,7 @@ namespace Convextrix
             scale = 500.0f / (Math.Max((float)grid.Count, (float)grid[0].Length) * 50.0f);
             drawMatrix = Matrix.CreateScale(scale);
 
-            startPoint = new Vector2(1 / scale * 512 - grid.Count * 25, 1 / scale * 384 - grid[0].Length * 25);
+            startPoint = new Vector2(1 / scale * GameRoot.ScreenCenter.X - grid.Count * 25, 1 / scale * GameRoot.ScreenCenter.Y - grid[0].Length * 25);
             dropper = new Dropper(this);
 
             this.Disposed += ErasePopUps;
@@ -158,7 +158,7 @@ namespace Convextrix
                 }
                 else
                 {
-                    int integerValue = (int)System.Convert.ChangeType(((PopUpMessage)sender).Message, typeof(int));
+                    int integerValue = int.Parse(((PopUpMessage)sender).Message);
 
                     string newValue = (integerValue - 1).ToString();
                     PopUpMessage p = new PopUpMessage(GameRoot.convexFont, newValue,//message
@@ -458,8 +458,7 @@ namespace Convextrix
             {
                 combo = 0;
             }
-            string s2 = "+ " + breakScore.ToString();
-            PopUpMessage p2 = new PopUpMessage(((GameRoot)Game).ScoreFont, s2,//message
+            PopUpMessage p2 = new PopUpMessage(((GameRoot)Game).ScoreFont, "+ " + breakScore.ToString(),//message
                                      new Vector4(avgVec.X, avgVec.Y,
                                      avgVec.X, avgVec.Y - 100 * (1 / scale)),//location
                                      2.0f, drawMatrix, this.Game);//duration and drawmatrix
@@ -500,22 +499,22 @@ namespace Convextrix
 
                         if (connectorMask - 16 >= 0)
                         {
-                            spriteBatch.Draw(g.ConnectorTex[3], gridVec[i][j], new Rectangle?(GameRoot.connectorRect[1][GameRoot.Random.RandInt(0, 8)]), Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
+                            spriteBatch.Draw(g.ConnectorTex[3], gridVec[i][j], GameRoot.connectorRect[1][GameRoot.Random.RandInt(0, 8)], Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
                             connectorMask -= 16;
                         }
                         if (connectorMask - 8 >= 0)
                         {
-                            spriteBatch.Draw(g.ConnectorTex[2], gridVec[i][j], new Rectangle?(GameRoot.connectorRect[1][GameRoot.Random.RandInt(0, 8)]), Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
+                            spriteBatch.Draw(g.ConnectorTex[2], gridVec[i][j], GameRoot.connectorRect[1][GameRoot.Random.RandInt(0, 8)], Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
                             connectorMask -= 8;
                         }
                         if (connectorMask - 4 >= 0)
                         {
-                            spriteBatch.Draw(g.ConnectorTex[1], gridVec[i][j], new Rectangle?(GameRoot.connectorRect[0][GameRoot.Random.RandInt(0, 8)]), Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
+                            spriteBatch.Draw(g.ConnectorTex[1], gridVec[i][j], GameRoot.connectorRect[0][GameRoot.Random.RandInt(0, 8)], Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
                             connectorMask -= 4;
                         }
                         if (connectorMask - 2 >= 0)
                         {
-                            spriteBatch.Draw(g.ConnectorTex[0], gridVec[i][j], new Rectangle?(GameRoot.connectorRect[0][GameRoot.Random.RandInt(0, 8)]), Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
+                            spriteBatch.Draw(g.ConnectorTex[0], gridVec[i][j], GameRoot.connectorRect[0][GameRoot.Random.RandInt(0, 8)], Color.Lerp(Color.TransparentWhite, GameRoot.BlockColor[grid[i][j] - 1], 0.76f), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.79f);
                             connectorMask -= 2;
                         }
 
