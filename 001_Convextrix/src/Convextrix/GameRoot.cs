@@ -151,7 +151,7 @@ namespace Convextrix
         #endregion
 
         public static Color BackgroundColor = new Color(16, 16, 16);
-        public static Vector3 BackgroundColorVec = new Color(16, 16, 16).ToVector3();
+        public static Vector3 BackgroundColorVec = BackgroundColor.ToVector3();
         public static MERandom Random = new MERandom();
         public static Rectangle ScreenRect = new Rectangle((int)Math.Floor(30.72f),
                                          (int)Math.Floor(23.04),
@@ -458,7 +458,7 @@ namespace Convextrix
         #region Effects
         public Effect GetEffect(int index)
         {
-            return effectArray[(int)MathHelper.Clamp(index, 0, effectArray.Length - 1)];
+            return effectArray[MathHelper.Clamp(index, 0, effectArray.Length - 1)];
         }
         #endregion
 

@@ -53,12 +53,12 @@ namespace Convextrix
            
             if (paused)
             {
-                Color = new Color(Color, (byte)92);
+                Color = new Color(Color, 92);
             }
             else
             {
                 if (message != "N E W   R E C O R D")
-                    Color = new Color(Color, (byte)(((100) / 100f) * 255));
+                    Color = new Color(Color, 255);
             }
             
 

@@ -79,7 +79,7 @@ namespace Convextrix
 
         private void Reset()
         {
-            board.PlaceBlocks(currentSet, (int)Math.Min(currentRow, board.Rows - 1), currentCol, horizontal);
+            board.PlaceBlocks(currentSet, Math.Min(currentRow, board.Rows - 1), currentCol, horizontal);
             //Bring the speed back up
             dropTimer.Length = timerLength;
             dropTimer.Reset(true);

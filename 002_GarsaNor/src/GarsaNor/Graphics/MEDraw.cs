@@ -196,7 +196,7 @@ namespace GarsaNor
         {
             if (device != null)
             {
-                detail = (int)MathHelper.Clamp(detail, 3, 360);
+                detail = MathHelper.Clamp(detail, 3, 360);
                 Begin(PrimitiveType.TriangleList);
                 for (int i = 0; i < detail; i++)
                 {
